@@ -1,0 +1,4 @@
+namespace Obdatra.EngineeringBase.Client.EasyControls
+{
+    public delegate void MaskEnableDialogEventHandler(object sender, MaskEnableDialogEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace Obdatra.EngineeringBase.Client.EasyControls
+{
+    public delegate void TreeExecuteBaseMethodEventHandler(object sender, TreeExecuteBaseMethodEventArgs e);
+}

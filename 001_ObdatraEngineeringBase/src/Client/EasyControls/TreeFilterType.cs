@@ -1,0 +1,8 @@
+namespace Obdatra.EngineeringBase.Client.EasyControls
+{
+    public enum TreeFilterType
+    {
+        Negativ,
+        Positiv
+    }
+}
