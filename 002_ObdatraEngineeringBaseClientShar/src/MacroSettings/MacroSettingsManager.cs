@@ -173,7 +173,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.MacroSettings
             if (m_settings.ContainsKey(configurationId))
             {
                 setting = m_settings[configurationId];
-                return true;
+                return setting.ContainsKey(valueId);
             }
             else
             {
