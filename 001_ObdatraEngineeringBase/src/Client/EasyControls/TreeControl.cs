@@ -337,12 +337,12 @@ namespace Obdatra.EngineeringBase.Client.EasyControls
             get
             {
                 CheckStatePropertyGet("DesktopContext");
-                return m_ocx.DesktopContext;
+                return (DesktopId)m_ocx.DesktopContext;
             }
             set
             {
                 CheckStatePropertySet("DesktopContext");
-                m_ocx.DesktopContext = value;
+                m_ocx.DesktopContext = (GarvetecDesktop)value;
             }
         }
         #endregion
@@ -413,12 +413,12 @@ namespace Obdatra.EngineeringBase.Client.EasyControls
             set
             {
                 CheckStatePropertySet("StopExpandingObjectKind");
-                m_ocx.StopExpandCoverId = value;
+                m_ocx.StopExpandCoverId = (GarvetecObjectKind)value;
             }
             get
             {
                 CheckStatePropertyGet("StopExpandingObjectKind");
-                return m_ocx.StopExpandCoverId;
+                return (ObjectKind)m_ocx.StopExpandCoverId;
             }
         }
         #endregion
@@ -590,7 +590,7 @@ namespace Obdatra.EngineeringBase.Client.EasyControls
         public void Navigate(string objectId, AssociationRole role)
         {
             CheckStateMethod("Navigate");
-            bool success = m_ocx.Navigate(objectId, role);
+            bool success = m_ocx.Navigate(objectId, (GarvetecRole)role);
             if (success == false)
                 throw new InvalidOperationException();
         }

@@ -1,4 +1,0 @@
-namespace Obdatra.EngineeringBase.Client.EasyControls
-{
-    public delegate void TreeItemCheckedEventHandler(object sender, TreeItemCheckedEventArgs e);
-}

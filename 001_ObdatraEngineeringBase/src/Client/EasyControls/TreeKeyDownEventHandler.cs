@@ -1,4 +1,0 @@
-namespace Obdatra.EngineeringBase.Client.EasyControls
-{
-    public delegate void TreeKeyDownEventHandler(object sender, TreeKeyDownEventArgs e);
-}
