@@ -9,6 +9,7 @@ using Obdatra.EngineeringBase.Client.EasyControls;
 using System.Windows;
 using System.Text.RegularExpressions;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 
 namespace Typical_Manager

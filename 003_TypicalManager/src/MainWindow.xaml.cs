@@ -9,6 +9,7 @@ using System.Windows.Media;
 using System.Windows.Input;
 using Obdatra.EngineeringBase.Client;
 using Obdatra.EngineeringBase.Client.Runtime;
+using UndoAction = Obdatra.EngineeringBase.Client.Runtime.UndoAction;
 
 namespace Typical_Manager
 {
@@ -164,7 +165,7 @@ namespace Typical_Manager
 
                 GlobalDefines.LocationMode locationMode;
                 string locAttrName;
-                if (location.AttrId < PlantAttributeId.CurrentLocation_is_cont_of_INSTALLATION)
+                if (location.AttrId < AttributeId.CurrentLocation_is_cont_of_INSTALLATION)
                 {
                     locationMode = GlobalDefines.LocationMode.Units;
                     dicData = this.Resources["LOC_SelectUnit"] as Obdatra.EngineeringBase.Client.Shared.DictionaryItem;
