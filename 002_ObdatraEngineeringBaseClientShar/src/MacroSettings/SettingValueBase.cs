@@ -96,17 +96,11 @@ namespace Obdatra.EngineeringBase.Client.Shared.MacroSettings
     /// <summary>
     /// Selected GUID: its display value and the GUID.
     /// </summary>
-    public class GUIDValue : SettingValueBase
+    public class GUIDValue : ObjectValue
     {
         internal GUIDValue(XmlNode node)
             : base(node)
         {
-            Value = node.Attributes["Value"].Value;
-            ObjectId = node.Attributes["ObjectId"].Value;
         }
-
-        public string Value { get; private set; }
-
-        public string ObjectId { get; private set; }
     }
 }
