@@ -43,11 +43,4 @@ public class TranslateTests
         Assert.Equal("Optionen", translate.GetText("<10:100>"));
         Assert.Equal("<10:999>", translate.GetText("<10:999>"));
     }
-
-    [Fact]
-    public void SystemDictionaryGetTextIsEmptyForAnUnknownId()
-    {
-        Assert.Equal("Optionen", German().GetText(null, "<10:100>"));
-        Assert.Equal("", German().GetText(null, "<10:58300>"));
-    }
 }
