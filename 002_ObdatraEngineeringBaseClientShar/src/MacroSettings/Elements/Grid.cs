@@ -27,10 +27,9 @@ namespace Obdatra.EngineeringBase.Client.Shared.MacroSettings.Elements
     }
 
     /// <summary>
-    /// Static definition of a grid column.
+    /// Static definition of a grid column (GridValue and GridRow hand it on; nothing of it is read).
     /// </summary>
     public class GridColumn
     {
-        public GridColumnType ValueType { get; set; }
     }
 }
