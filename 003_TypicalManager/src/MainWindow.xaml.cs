@@ -134,7 +134,7 @@ namespace Typical_Manager
         // Window is closing...
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            if (DialogResult.HasValue)
+            if (!DialogResult.HasValue)
                 DialogResult = false;
             if (undoScope != null)
             {

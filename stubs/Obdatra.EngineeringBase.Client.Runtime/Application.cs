@@ -234,10 +234,23 @@ namespace Obdatra.EngineeringBase.Client.Runtime
         {
         }
 
-        /// <summary>Special actions run in the host; here none does anything.</summary>
+        /// <summary>Special actions run in the host. Here 160 (lock) and 161 (unlock) succeed, as a single user always
+        /// gets the lock; 270 (srcTop, srcBottom, dstTop) creates under dstTop the missing part of the chain of objects
+        /// from below srcTop down to srcBottom, reusing those with the same name and kind. Others do nothing.</summary>
         public int ExecuteSpecialAction(List<ObjectItem> objects, int action)
         {
-            return 0;
+            if (action == 160 || action == 161)
+                return 1;
+            if (action != 270)
+                return 0;
+
+            Stack<ObjectItem> chain = new Stack<ObjectItem>();
+            for (ObjectItem source = objects[1]; source != null && source.Id != objects[0].Id; source = source.Parent)
+                chain.Push(source);
+            ObjectItem target = objects[2];
+            foreach (ObjectItem source in chain)
+                target = target.Children.FirstOrDefault(c => c.Name == source.Name && c.Kind == source.Kind) ?? source.CopyTo(target);
+            return 1;
         }
 
         /// <summary>Adds (ModificationCommand) or removes the association Parameter from

@@ -40,7 +40,10 @@ namespace Typical_Manager.TypicalManagerOptions
         public OptionData()
         {
             FunctionTypes = new List<FunctionType>();
-            FunctionTypes.Add(new FunctionType { TypdID = GlobalDefines.ObjectTypeID.GENERIC_FUNCTION, IsSelected = ReadFlag("FunctionType" + (int)GlobalDefines.ObjectTypeID.GENERIC_FUNCTION, true) });
+            foreach (ObjectType typeID in Enum.GetValues(typeof(ObjectType)))
+            {
+                FunctionTypes.Add(new FunctionType { TypdID = typeID, IsSelected = ReadFlag("FunctionType" + (int)typeID, true) });
+            }
 
             MaxUnits = ReadNumber("MaxUnits", 10);
             MaxLocations = ReadNumber("MaxLocations", 10);
