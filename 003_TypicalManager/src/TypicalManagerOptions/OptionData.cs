@@ -42,6 +42,7 @@ namespace Typical_Manager.TypicalManagerOptions
             FunctionTypes = new List<FunctionType>();
             foreach (ObjectType typeID in Enum.GetValues(typeof(ObjectType)))
             {
+                if (typeID == ObjectType.Undefined) continue;
                 FunctionTypes.Add(new FunctionType { TypdID = typeID, IsSelected = ReadFlag("FunctionType" + (int)typeID, true) });
             }
 
