@@ -208,10 +208,22 @@ namespace Obdatra.EngineeringBase.Client.EasyControls
         #endregion
        
         #region Private (columns) members
-        private ObservableCollection<ObjectKind> m_showObjectFilterList = new ObservableCollection<ObjectKind>();
-        private ObservableCollection<AssociationRole> m_showAssociationsFilterList = new ObservableCollection<AssociationRole>();
-        private ObservableCollection<ObjectType> m_showObjectTypeFilterList = new ObservableCollection<ObjectType>();
-        private ObservableCollection<TreeObjectFilter> m_showObjectFilterExList = new ObservableCollection<TreeObjectFilter>();
+        private ObservableCollection<ObjectKind> m_showObjectFilterList = new FilterList<ObjectKind>();
+        private ObservableCollection<AssociationRole> m_showAssociationsFilterList = new FilterList<AssociationRole>();
+        private ObservableCollection<ObjectType> m_showObjectTypeFilterList = new FilterList<ObjectType>();
+        private ObservableCollection<TreeObjectFilter> m_showObjectFilterExList = new FilterList<TreeObjectFilter>();
+
+        /// <summary>
+        /// Filter list whose Clear removes the items one by one, so that the control is told of each removed filter.
+        /// </summary>
+        private class FilterList<T> : ObservableCollection<T>
+        {
+            protected override void ClearItems()
+            {
+                while (Count > 0)
+                    RemoveAt(Count - 1);
+            }
+        }
         #endregion
         #region Constructor
         /// <summary>
@@ -625,71 +637,71 @@ namespace Obdatra.EngineeringBase.Client.EasyControls
         #region Column/ComboBox collection changed handler
         private void m_showAssociationsFilterList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.Action == NotifyCollectionChangedAction.Add)
-            {
-                foreach (object newItem in e.NewItems)
-                {
-                    m_ocx.ShowAssociationsFilterAdd((GarvetecRole)newItem);
-                }
-            }
-            else if (e.Action == NotifyCollectionChangedAction.Remove)
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 foreach (object oldItem in e.OldItems)
                 {
                     m_ocx.ShowAssociationsFilterRemove((GarvetecRole)oldItem);
                 }
             }
-        }
-        private void m_showObjectFilterList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (e.Action == NotifyCollectionChangedAction.Add)
+            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 foreach (object newItem in e.NewItems)
                 {
-                    m_ocx.ShowObjectsFilterAdd((GarvetecObjectKind)newItem);
+                    m_ocx.ShowAssociationsFilterAdd((GarvetecRole)newItem);
                 }
             }
-            else if (e.Action == NotifyCollectionChangedAction.Remove)
+        }
+        private void m_showObjectFilterList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 foreach (object oldItem in e.OldItems)
                 {
                     m_ocx.ShowObjectsFilterRemove((GarvetecObjectKind)oldItem);
                 }
             }
-        }
-        private void m_showObjectTypeFilterList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (e.Action == NotifyCollectionChangedAction.Add)
+            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 foreach (object newItem in e.NewItems)
                 {
-                    m_ocx.ShowObjectsTypeFilterAdd((GarvetecType)newItem);
+                    m_ocx.ShowObjectsFilterAdd((GarvetecObjectKind)newItem);
                 }
             }
-            else if (e.Action == NotifyCollectionChangedAction.Remove)
+        }
+        private void m_showObjectTypeFilterList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 foreach (object oldItem in e.OldItems)
                 {
                     m_ocx.ShowObjectsTypeFilterRemove((GarvetecType)oldItem);
                 }
             }
-        }
-        private void m_showObjectFilterExList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            if (e.Action == NotifyCollectionChangedAction.Add)
+            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 foreach (object newItem in e.NewItems)
                 {
-                    TreeObjectFilter filterElement = (TreeObjectFilter)newItem;
-                    m_ocx.ShowObjectsFilterAddEx(filterElement.Kind, filterElement.Type);
+                    m_ocx.ShowObjectsTypeFilterAdd((GarvetecType)newItem);
                 }
             }
-            else if (e.Action == NotifyCollectionChangedAction.Remove)
+        }
+        private void m_showObjectFilterExList_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
             {
                 foreach (object oldItem in e.OldItems)
                 {
                     TreeObjectFilter filterElement = (TreeObjectFilter)oldItem;
                     m_ocx.ShowObjectsFilterRemoveEx(filterElement.Kind, filterElement.Type);
+                }
+            }
+            if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
+            {
+                foreach (object newItem in e.NewItems)
+                {
+                    TreeObjectFilter filterElement = (TreeObjectFilter)newItem;
+                    m_ocx.ShowObjectsFilterAddEx(filterElement.Kind, filterElement.Type);
                 }
             }
         }
