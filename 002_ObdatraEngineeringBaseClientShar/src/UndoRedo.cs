@@ -79,8 +79,8 @@ namespace Obdatra.EngineeringBase.Client.Shared {
           m_list.Remove(tsLast);
           OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, tsLast));
         }
-        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, obj));
         m_list.Add(obj);
+        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, obj));
       }
       internal TS Pop() {
         if(m_list.Count > 0) {

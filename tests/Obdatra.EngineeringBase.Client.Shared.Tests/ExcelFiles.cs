@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
@@ -38,6 +39,16 @@ internal static class ExcelFiles
                 sheetPart.Worksheet = new Worksheet(data);
                 workbookPart.Workbook.Sheets.AppendChild(new Sheet { Id = workbookPart.GetIdOfPart(sheetPart), SheetId = sheetId++, Name = sheet.Key });
             }
+        }
+    }
+
+    // changes the worksheet of a sheet in place (columns, drawings and the like that WriteTemplate does not write)
+    internal static void ChangeSheet(string path, string sheetName, Action<WorksheetPart> change)
+    {
+        using (SpreadsheetDocument doc = SpreadsheetDocument.Open(path, true))
+        {
+            Sheet sheet = doc.WorkbookPart.Workbook.Sheets.Elements<Sheet>().Single(s => s.Name == sheetName);
+            change((WorksheetPart)doc.WorkbookPart.GetPartById(sheet.Id));
         }
     }
 

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using DocumentFormat.OpenXml.Validation;
 using Obdatra.EngineeringBase.Client.RuntimeInterfaces;
 using Obdatra.EngineeringBase.Client.Shared.ExcelReport;
 using Xunit;
@@ -87,5 +91,51 @@ public class ExcelReportManagerTests : IDisposable
         Assert.Equal("Name", configuration.GetValue(1, 1));
         Assert.Equal("40", configuration.GetValue(2, 2));
         Assert.Null(configuration.GetValue(2, 1));
+    }
+
+    [Fact]
+    public void CarriesTheTemplateColumnsToTheSubTableColumnsWithoutOverlappingRanges()
+    {
+        string template = Template(("Report", "A4", "#1Name"), ("Report", "C4", "#1#Pin"));
+        ExcelFiles.ChangeSheet(template, "Report", part => part.Worksheet.InsertAt(new Columns(
+            new Column { Min = 3, Max = 4, Width = 30, CustomWidth = true },
+            new Column { Min = 8, Max = 8, Width = 12, CustomWidth = true }), 0));
+        ExcelReportManager manager = new ExcelReportManager(template, null);
+        ExcelReportRow row = manager.CreateRow("1");
+        foreach (string pin in new[] { "U", "V", "W" })
+            row.CreateSubTable().SetValue("Pin", pin);
+        string report = Path.Combine(m_folder, "report.xlsx");
+        manager.SaveAs(report);
+
+        using (SpreadsheetDocument doc = SpreadsheetDocument.Open(report, false))
+        {
+            List<Column> columns = doc.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<Column>().ToList();
+            for (int i = 1; i < columns.Count; i++)
+                Assert.True(columns[i - 1].Max.Value < columns[i].Min.Value, "column ranges overlap or are not sorted");
+            Assert.Equal(new double[] { 30, 30, 30, 12 }, new uint[] { 3, 4, 5, 8 }.Select(n => columns.Single(c => c.Min <= n && n <= c.Max).Width.Value));
+        }
+    }
+
+    [Fact]
+    public void PageBreaksKeepTheSchemaOrderOfASheetWithADrawing()
+    {
+        string template = Template(("Report", "A1", "#1Name"));
+        ExcelFiles.ChangeSheet(template, "Report", part =>
+        {
+            DrawingsPart drawings = part.AddNewPart<DrawingsPart>();
+            drawings.WorksheetDrawing = new DocumentFormat.OpenXml.Drawing.Spreadsheet.WorksheetDrawing();
+            part.Worksheet.AppendChild(new Drawing { Id = part.GetIdOfPart(drawings) });
+        });
+        ExcelReportManager manager = new ExcelReportManager(template, null);
+        manager.CreateRow("1").SetValue("Name", "M1");
+        manager.CreateRow("1").PageBreak = true;
+        string report = Path.Combine(m_folder, "report.xlsx");
+        manager.SaveAs(report);
+
+        using (SpreadsheetDocument doc = SpreadsheetDocument.Open(report, false))
+        {
+            Assert.Empty(new OpenXmlValidator().Validate(doc).Select(e => e.Description));
+            Assert.Equal(2u, doc.WorkbookPart.WorksheetParts.Single().Worksheet.GetFirstChild<RowBreaks>().GetFirstChild<Break>().Id.Value);
+        }
     }
 }

@@ -89,7 +89,8 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
 
                                     foreach (Column column in columns)
                                     {
-                                        if (column.Max.InnerText.Equals(ExcelReportUtils.ColumnNameToNumber(c.CellReference.ToString()).ToString()))
+                                        uint columnIndex = ExcelReportUtils.ColumnNameToNumber(c.CellReference.ToString());
+                                        if (column.Min.Value <= columnIndex && columnIndex <= column.Max.Value)
                                         {
 
                                             es.Column = column;

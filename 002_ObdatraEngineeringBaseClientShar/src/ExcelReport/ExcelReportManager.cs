@@ -122,6 +122,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                         {
                             m_TableList[myKey].TableTexts.Add(tet);
                             ListServedTableTexts.Add(tet);
+                            continue;
                         }
 
                         foreach (ExcelReportTableKey KeySection in m_TableList[myKey].TableKeys.Values)

@@ -30,7 +30,8 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
             }
             internal void SetValue(object Value)
             {
-                if (Value is float || Value is double || Value is int || Value is decimal)
+                // NaN, infinity and numbers beyond the decimal range are written as text
+                if ((Value is float || Value is double || Value is int || Value is decimal) && Math.Abs(Convert.ToDouble(Value)) < (double)decimal.MaxValue)
                 {
                     m_Cell.DataType = CellValues.Number;
                     NumberFormatInfo nferDotSymbol = new NumberFormatInfo();
@@ -117,7 +118,26 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                         worksheet.InsertBefore(cs, worksheet.Elements<SheetData>().First());
                     }
 
-                    cs.AppendChild(m_Column);
+                    // Column ranges must not overlap and must be sorted: the new column replaces the part of
+                    // each existing range that it covers, and is inserted before the first range behind it
+                    foreach (Column column in cs.Elements<Column>().Where(x => x.Min.Value <= m_Column.Max.Value && x.Max.Value >= m_Column.Min.Value).ToList())
+                    {
+                        if (column.Max.Value > m_Column.Max.Value)
+                        {
+                            Column behind = (Column)column.CloneNode(true);
+                            behind.Min = new UInt32Value(m_Column.Max.Value + 1);
+                            column.InsertAfterSelf(behind);
+                        }
+                        if (column.Min.Value < m_Column.Min.Value)
+                            column.Max = new UInt32Value(m_Column.Min.Value - 1);
+                        else
+                            column.Remove();
+                    }
+                    Column next = cs.Elements<Column>().FirstOrDefault(x => x.Min.Value > m_Column.Max.Value);
+                    if (next != null)
+                        cs.InsertBefore(m_Column, next);
+                    else
+                        cs.AppendChild(m_Column);
                 }
             }
         }
@@ -324,7 +344,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                     }
                     else
                     {
-                        this.m_Worksheet.AppendChild(rowBreaks);
+                        this.m_Worksheet.AddChild(rowBreaks);
                     }
                     rowBreaks.Count = (uint)0;
                     rowBreaks.ManualBreakCount = (uint)0;
