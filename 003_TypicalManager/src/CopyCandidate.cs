@@ -1008,6 +1008,7 @@ namespace Typical_Manager
                     strErrorMsg = string.Format(di.Text, srcfunctree.Name, ExcApp.ObdatraResult);
                     throw new MUErrorException(strErrorMsg);
                 }
+                ret = false;
             }
             finally
             {
@@ -2447,7 +2448,7 @@ namespace Typical_Manager
                             {
                                 if (oEqu.Id != o.Id)
                                 {
-                                    if (mapMerged.ContainsKey(o.Id) == false)
+                                    if (mapMerged.ContainsKey(oEqu.Id) == false)
                                     {
                                         if (IsMergeCandValid(o, oEqu, oTarget))
                                         {
@@ -2557,7 +2558,7 @@ namespace Typical_Manager
                     {
                         if (oEqu.Id != o.Id)
                         {
-                            if (mapMerged.ContainsKey(o.Id) == false)
+                            if (mapMerged.ContainsKey(oEqu.Id) == false)
                             {
                                 cands.Add(oEqu, false);
                             }
@@ -2674,7 +2675,8 @@ namespace Typical_Manager
 
                 if(newObj != null)
                 {
-                    if (!a2Reset.Contains(newObj.Id))
+                    // an existing object that was merged into never had the id appended to its comment
+                    if (!aodels.Exists(x => x.Id == oOrg.Id) && !a2Reset.Contains(newObj.Id))
                     {
                         a2Reset.Add(newObj.Id);
                     }
@@ -2790,7 +2792,8 @@ namespace Typical_Manager
 
             if (newObj != null)
             {
-                if (!a2Reset.Contains(newObj.Id))
+                // an existing object that was merged into never had the id appended to its comment
+                if (!aodels.Exists(x => x.Id == oOrg.Id) && !a2Reset.Contains(newObj.Id))
                 {
                     a2Reset.Add(newObj.Id);
                 }
@@ -3730,7 +3733,7 @@ namespace Typical_Manager
                     {
                         string strVendorTag = "";
 
-                        if (o.Attributes.TryFindById(AttributeId.LDH_MachineMark, out attr))
+                        if (o9.Attributes.TryFindById(AttributeId.LDH_MachineMark, out attr))
                             if ((attr != null) && (attr.Value != null))
                                 strVendorTag = attr.Value.ToString();
 
@@ -3878,6 +3881,7 @@ namespace Typical_Manager
                                         oMergeTo = baseObj;
                                         bMerged = true;
                                         Globals.messages.NewMessage(false, "LOC_MsgMerged", baseObj, null);
+                                        break;
                                     }
                                 }
                             }

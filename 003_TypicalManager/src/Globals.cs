@@ -1404,8 +1404,14 @@ namespace Typical_Manager
             {
                 myApp.ExtendedUtils.WriteAssocBlock((int)WriteAssocBlockOperation.AssocIdentifierOnly, (AssociationRole)0, ref assocDataElements);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                StringBuilder strBld = new StringBuilder();
+                strBld.AppendLine(ex.Message);
+                strBld.AppendLine("Error WriteAssocBlock in AddTargetAssociation");
+                strBld.AppendLine(String.Format("baseObj: {0}; relObj: {1}; role: {2}", baseObj.Id, relObj.Id, role.ToString()));
+                MessageBox.Show(strBld.ToString());
+
             }
 
             iCheckTime = baseObj.Timestamp;

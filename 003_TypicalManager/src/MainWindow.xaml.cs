@@ -230,6 +230,8 @@ namespace Typical_Manager
                     {
                         MessageBox.Show(resultString = appEx.Message);
                     }
+                    else
+                        MessageBox.Show(resultString = appEx.Message + " (" + appEx.ObdatraResult + ")");
             } // catch
         } // locationButton_click
 
@@ -267,6 +269,8 @@ namespace Typical_Manager
                     {
                         MessageBox.Show(resultString = appEx.Message);
                     }
+                    else
+                        MessageBox.Show(resultString = appEx.Message + " (" + appEx.ObdatraResult + ")");
                 return;
             }
 
@@ -349,6 +353,8 @@ namespace Typical_Manager
                     {
                         MessageBox.Show(resultString = appEx.Message);
                     }
+                    else
+                        MessageBox.Show(resultString = appEx.Message + " (" + appEx.ObdatraResult + ")");
             } // catch
         }
 
@@ -581,6 +587,7 @@ namespace Typical_Manager
                 TargetData target = (TargetData)clickedTb.Tag;
                 EditObjectDialog ed = Globals.myApp.Dialogs.CreateEditDialog();
                 ObjectItem targetItem = Globals.myApp.Utils.GetSingleObjectByID(target.TargetFunctionID);
+                if (targetItem == null) return;
                 int originalTimeStamp = targetItem.Timestamp;
                 ed.EditObject = targetItem;
                 result = ed.ShowDialog();
@@ -753,6 +760,7 @@ namespace Typical_Manager
                         {
                             attr.Value = "";
                             targetItem.Store();
+                            DataHasChanged();
                         }
                     }
                     typicalData.ID = "";
@@ -786,6 +794,7 @@ namespace Typical_Manager
                         {
                             attr.Value = "";
                             targetItem.Store();
+                            DataHasChanged();
                         }
                     }
                     location.ID = "";

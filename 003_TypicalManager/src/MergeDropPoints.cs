@@ -142,7 +142,7 @@ namespace Typical_Manager
             {
                 if (us != null)
                 {
-                    us.Close(UndoAction.Approve);
+                    us.Close(UndoAction.RollBack);
                     us.Dispose();
                     us = null;
                 }
@@ -180,6 +180,8 @@ namespace Typical_Manager
                     {
                         m_sheetList.Add(sheet.Id, sheet);
                     }
+                    else
+                        continue;
 
                     if (Globals.GetObjAttributeBool(sheet, AttributeId.IsTemplateSheet))
                     {

@@ -75,7 +75,7 @@ namespace Typical_Manager
                     Globals.SetReturnAutomationParam(1);
                 }
             }
-            catch (Obdatra.EngineeringBase.Client.ApplicationErrorException ex)
+            catch (Obdatra.EngineeringBase.Client.ApplicationErrorException ex) when (Globals.IsMUError(ex.ObdatraResult))
             {
                 if (Globals.IsMUError(ex.ObdatraResult))
                 {
@@ -83,6 +83,16 @@ namespace Typical_Manager
                     string msg = dic.Text + " (" + ex.ObdatraResult + ")";
                     MessageBox.Show(msg);
                     Globals.SetReturnAutomationParam(1);
+                }
+                if (win != null)
+                {
+                    if (win.UndoScope != null)
+                    {
+                        win.UndoScope.Close(UndoAction.Discard);
+                        win.UndoScope.Dispose();
+                        win.UndoScope = null;
+                    }
+                    win.Close();
                 }
             }
             catch (Exception ex)
