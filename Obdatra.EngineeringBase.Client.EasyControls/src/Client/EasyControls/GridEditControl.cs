@@ -185,7 +185,7 @@ namespace Obdatra.EngineeringBase.Client.EasyControls
         /// <summary>
         /// Initializes a new instance of the <see cref="GridEditControl"/> class.
         /// </summary>
-        public GridEditControl() : base("101DB2DE-E1D8-11D2-B72E-00805F52B443")
+        public GridEditControl() : base(GarvetecEasyControls_uuid.GridControl_CLSID)
         {
             // base ctor
         }

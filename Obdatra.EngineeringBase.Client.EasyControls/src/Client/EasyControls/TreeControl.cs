@@ -230,7 +230,7 @@ namespace Obdatra.EngineeringBase.Client.EasyControls
         /// Constructor
         /// </summary>
         public TreeControl()
-            : base("101DB2D8-E1D8-11D2-B72E-00805F52B443")
+            : base(GarvetecEasyControls_uuid.TreeControl_CLSID)
         {
             m_showObjectFilterList.CollectionChanged += new NotifyCollectionChangedEventHandler(m_showObjectFilterList_CollectionChanged);
             m_showAssociationsFilterList.CollectionChanged += new NotifyCollectionChangedEventHandler(m_showAssociationsFilterList_CollectionChanged);
@@ -586,16 +586,16 @@ namespace Obdatra.EngineeringBase.Client.EasyControls
 
         #region Navigate
         /// <summary>
-        /// Navigate to an znc_object in the tree
+        /// Navigate to an object in the tree
         /// </summary>
-        /// <param name="oObjectID">znc_object to navigate to</param> 
+        /// <param name="oObjectID">object to navigate to</param> 
         public void Navigate(string oObjectID)
         {
             Navigate(oObjectID, AssociationRole.invalid);
         }
 
         /// <summary>
-        /// Navigate to an znc_object in the tree
+        /// Navigate to an object in the tree
         /// </summary>
         /// <param name="objectId">Object id to navigate to</param>   
         /// <param name="role">Association role</param>
@@ -612,7 +612,7 @@ namespace Obdatra.EngineeringBase.Client.EasyControls
         /// <summary>
 		/// Checks a given node in the tree control. AllowCheckItems property must be true.
 		/// </summary>
-		/// <param name="objectId">znc_object to check</param>
+		/// <param name="objectId">object to check</param>
         public void CheckItem(string objectId)
 		{
             CheckStateMethod("CheckItem");
