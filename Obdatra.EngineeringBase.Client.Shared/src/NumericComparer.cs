@@ -21,8 +21,8 @@ namespace Obdatra.EngineeringBase.Client.Shared
             if (String.IsNullOrEmpty(x)) return -1;
             if (String.IsNullOrEmpty(y)) return 1;
 
-            bool bx = Char.IsLetterOrDigit(x.ToString()[0]);
-            bool by = Char.IsLetterOrDigit(y.ToString()[0]);
+            bool bx = Char.IsLetterOrDigit(x[0]);
+            bool by = Char.IsLetterOrDigit(y[0]);
             if (bx && !by) return 1;
             if (!bx && by) return -1;
 
@@ -33,21 +33,21 @@ namespace Obdatra.EngineeringBase.Client.Shared
             do
             {
                 // Compare the current character
-                Boolean dx = Char.IsDigit(x.ToString()[blockx]);
-                Boolean dy = Char.IsDigit(y.ToString()[blocky]);
+                Boolean dx = Char.IsDigit(x[blockx]);
+                Boolean dy = Char.IsDigit(y[blocky]);
 
                 // Are both Alpha?
                 if (!dx && !dy)
                 {
-                    Boolean lx = Char.IsLetter(x.ToString()[blockx]);
-                    Boolean ly = Char.IsLetter(y.ToString()[blocky]);
+                    Boolean lx = Char.IsLetter(x[blockx]);
+                    Boolean ly = Char.IsLetter(y[blocky]);
                     if (lx && ly)
                     {
-                        result = x.ToString()[blockx].CompareTo(y.ToString()[blocky]);
+                        result = x[blockx].CompareTo(y[blocky]);
                     }
                     else if (!lx && !ly)
                     {
-                        result = x.ToString()[blockx].CompareTo(y.ToString()[blocky]);
+                        result = x[blockx].CompareTo(y[blocky]);
                     }
                     else if (!lx && ly)
                     {
@@ -151,9 +151,9 @@ namespace Obdatra.EngineeringBase.Client.Shared
             end = start;
             Boolean countZeros = true;
 
-            while (Char.IsDigit(s.ToString()[end]))
+            while (Char.IsDigit(s[end]))
             {
-                if (countZeros && (s.ToString())[end].Equals('0'))
+                if (countZeros && s[end].Equals('0'))
                 {
                     nzStart++;
                 }

@@ -22,22 +22,19 @@ namespace Obdatra.EngineeringBase.Client.Shared {
     public void TranslateResourceDictionary(IDictionary dictionary) {
       if(dictionary.Count == 0) return;
 
-      Dictionary<string, DictionaryItem> dic = new Dictionary<string, DictionaryItem>();
-      Dictionary<string, string> str = new Dictionary<string, string>();
+      Dictionary<string, DictionaryItem> dictionaryItems = new Dictionary<string, DictionaryItem>();
+      Dictionary<string, string> texts = new Dictionary<string, string>();
       IDictionaryEnumerator enumerator = dictionary.GetEnumerator();
       while(enumerator.MoveNext()) {
         if(enumerator.Key is string) 
           if(enumerator.Value is string) 
-            str.Add((string)enumerator.Key, (string)enumerator.Value);
-          else if(enumerator.Value is DictionaryItem) {
-            DictionaryItem item = (DictionaryItem)enumerator.Value;
-            string key = (string)enumerator.Key;
-            dic.Add(key, item);
-          }
+            texts.Add((string)enumerator.Key, (string)enumerator.Value);
+          else if(enumerator.Value is DictionaryItem)
+            dictionaryItems.Add((string)enumerator.Key, (DictionaryItem)enumerator.Value);
       }
-      TranslateDictionaryItem(dic);
-      TranslateText(str);
-      foreach(KeyValuePair<string, string> kv in str) 
+      TranslateDictionaryItem(dictionaryItems);
+      TranslateText(texts);
+      foreach(KeyValuePair<string, string> kv in texts) 
         dictionary[kv.Key] = kv.Value;
     }
 
@@ -85,13 +82,11 @@ namespace Obdatra.EngineeringBase.Client.Shared {
           newTexts.Add(item);
       }
       m_systemDictionary.Translate(newTexts);
-      foreach(SystemDictionaryItem s in cacheTexts) {
-        SystemDictionaryItem sdi = s;
+      foreach(SystemDictionaryItem sdi in cacheTexts) {
         if(sdi.IsTranslated)
           dictionary[sdi.Id] = sdi.TranslateValue;
       }
-      foreach(SystemDictionaryItem s in newTexts) {
-        SystemDictionaryItem sdi = s;
+      foreach(SystemDictionaryItem sdi in newTexts) {
         if(sdi.IsTranslated) {
           m_textCache.Add(sdi.Id, sdi);
           dictionary[sdi.Id] = sdi.TranslateValue;

@@ -32,7 +32,6 @@ namespace Obdatra.EngineeringBase.Client.Shared {
       }
 
       public override string ToString() {
-        base.ToString();
         return Description;
       }
 
@@ -41,10 +40,10 @@ namespace Obdatra.EngineeringBase.Client.Shared {
     #endregion // Class Definition
 
     #region Properties
-    private int m_maxCapacitiy;
+    private int m_maxCapacity;
     private class StackList<TS> : IObservableStackList<TS> {
       List<TS> m_list;
-      int m_maxCapacitiy;
+      int m_maxCapacity;
 
       #region Events definition
       public event PropertyChangedEventHandler PropertyChanged;
@@ -61,7 +60,7 @@ namespace Obdatra.EngineeringBase.Client.Shared {
       }
 
       internal StackList(int maxCapacity) {
-        m_maxCapacitiy = maxCapacity;
+        m_maxCapacity = maxCapacity;
         m_list = new List<TS>();
       }
 
@@ -74,7 +73,7 @@ namespace Obdatra.EngineeringBase.Client.Shared {
       }
       
       internal void Push(TS obj) {
-        if(m_list.Count == m_maxCapacitiy) {
+        if(m_list.Count == m_maxCapacity) {
           TS tsLast = m_list.First();
           m_list.Remove(tsLast);
           OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, tsLast));
@@ -146,7 +145,7 @@ namespace Obdatra.EngineeringBase.Client.Shared {
     /// Creates an UndoRedo instance with a maximum capacity for saving UndoRedo steps.
     /// </summary>
     public UndoRedo(int maxCapacity) {
-      m_maxCapacitiy = maxCapacity;
+      m_maxCapacity = maxCapacity;
       m_undoList = new StackList<StoreObject>(maxCapacity);
       m_redoList = new StackList<StoreObject>(maxCapacity);
     }

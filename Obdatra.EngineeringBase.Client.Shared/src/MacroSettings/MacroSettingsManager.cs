@@ -46,8 +46,8 @@ namespace Obdatra.EngineeringBase.Client.Shared.MacroSettings
         public static bool IsTemplateValid(string xml)
         {
             XmlDocument doc = LoadXml(xml);
-            IEnumerable<string> validationErros;
-            if (IsValid(doc, out validationErros))
+            IEnumerable<string> validationErrors;
+            if (IsValid(doc, out validationErrors))
             {
                 return true;
             }
@@ -60,8 +60,8 @@ namespace Obdatra.EngineeringBase.Client.Shared.MacroSettings
         public static string GetTemplateIdFromXml(string xml)
         {
             XmlDocument doc = LoadXml(xml);
-            IEnumerable<string> validationErros;
-            if (IsValid(doc, out validationErros))
+            IEnumerable<string> validationErrors;
+            if (IsValid(doc, out validationErrors))
             {
                 XmlNode templatesNode = doc.SelectSingleNode("ns:ProjectSettings/ns:SettingTemplates", XmlNsManager);
                 if (templatesNode != null)
@@ -232,8 +232,8 @@ namespace Obdatra.EngineeringBase.Client.Shared.MacroSettings
                 {
                     XmlDocument doc = LoadXml(blobXml);
                     if (IsSettingsXml(doc))
-                        if (!LoadSettingsXml(doc, item.OID, out bool isSettingsXml, out IEnumerable<string> validationErros))
-                            throw new MacroSettingsValidationException(item.Designation, item.OID, validationErros);
+                        if (!LoadSettingsXml(doc, item.OID, out bool isSettingsXml, out IEnumerable<string> validationErrors))
+                            throw new MacroSettingsValidationException(item.Designation, item.OID, validationErrors);
                 }
             }
 
