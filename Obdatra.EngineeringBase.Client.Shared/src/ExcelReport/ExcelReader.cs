@@ -76,7 +76,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                                 {
                                     if (c.CellValue != null)
                                     {
-                                        es.Value = c.CellValue.Text.ToString();
+                                        es.Value = c.CellValue.Text;
                                     }
                                 }
                                 es.Row = (Row)c.Parent;

@@ -128,18 +128,15 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
             {
                 ExcelReportSubRow returnRow = new ExcelReportSubRow();
                 uint minRow = UInt32.MaxValue;
-                ExcelReportTableSubKey tmpSubKey = null;
-                foreach (ExcelReportTableSubKey eftsk in Table.ExcelReportTableKeySubKey.Values)
+                foreach (ExcelReportTableSubKey tmpSubKey in Table.ExcelReportTableKeySubKey.Values)
                 {
-                    tmpSubKey = eftsk;
-                    minRow = (uint)Math.Min(minRow, tmpSubKey.Row);
+                    minRow = Math.Min(minRow, tmpSubKey.Row);
                 }
-                foreach (ExcelReportTableSubKey eftsk in Table.ExcelReportTableKeySubKey.Values)
+                foreach (ExcelReportTableSubKey tmpSubKey in Table.ExcelReportTableKeySubKey.Values)
                 {
-                    tmpSubKey = eftsk;
                     ExcelReportRowTableKeySubKey newSubKey = new ExcelReportRowTableKeySubKey();
                     newSubKey.Column = tmpSubKey.Column + m_countOfSubRows* (uint)Table.ExcelReportTableKeySubKey.Count;
-                    newSubKey.Row = (uint)this.CurrentRowNumber.Value + (tmpSubKey.Row-minRow);
+                    newSubKey.Row = this.CurrentRowNumber.Value + (tmpSubKey.Row-minRow);
                     newSubKey.Key = tmpSubKey.Key;
                     newSubKey.SubTableKey = tmpSubKey;
                     m_subRows.Add(newSubKey);
@@ -174,7 +171,6 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
 
         public ExcelReportRowTableKey()
         {
-            m_ObjectValue = new object();
             m_ObjectValue = " ";
         }
 
@@ -216,7 +212,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
             {
                 uint modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (uint)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
             return columnName;
         }
@@ -278,7 +274,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
             {
                 uint modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (uint)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
             return columnName;
         }

@@ -102,11 +102,9 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
         private void FindReportTableFixTexts()
         {
             List<ExcelReportTableText> ListServedTableTexts = new List<ExcelReportTableText>();   // Markers of Services Attributes 
-            ExcelReportTableText tet;
 
-            foreach (ExcelReportTableText myentry in m_TableText)
+            foreach (ExcelReportTableText tet in m_TableText)
             {
-                tet = myentry;
                 foreach (string myKey in m_TableList.Keys)
                 {
                     // must be on the same Spreadsheet!
@@ -141,9 +139,8 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                 }
             }
 
-            foreach (ExcelReportTableText erts in ListServedTableTexts)
+            foreach (ExcelReportTableText tet in ListServedTableTexts)
             {
-                tet = erts;
                 m_TableText.Remove(tet);
             }
         }
@@ -171,7 +168,6 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
         private void AddReportTable(ExcelStructure efs)
         {
             char[] Excel = efs.Value.ToCharArray();
-            char[] ExcelSheet = efs.Sheet.ToCharArray();
             if (Excel.Length < 3) throw new Exception(string.Format("Key {0} is invalid!", efs.Value));
             string TableId = Excel[1].ToString();
             string KeyName = efs.Value.Substring(2);
@@ -215,8 +211,6 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                 if (KeyName[0] == '&')
                 {
                     string[] KeyObjectKind = KeyName.Split('&', '>');
-                    string Keyword = KeyObjectKind[1].ToString();
-                    string Value = KeyObjectKind[2].ToString();
                     m_TableList[TableId].ObjectKinds.Add(KeyObjectKind[1], int.Parse(KeyObjectKind[2]));
                 }
             }
@@ -246,13 +240,13 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
         {
             char[] excel = efs.Sheet.ToCharArray();
             string configurationId = excel[1].ToString();
-            string configuationName = efs.Sheet; // actually this is not so great, but it seems like there is no convention for the configuration sheets
+            string configurationName = efs.Sheet; // actually this is not so great, but it seems like there is no convention for the configuration sheets
             ExcelReportConfiguration myConfiguration;
 
             // Alle Ehcten RTables bislang im Effektiven Reportbereich 1-9
             if (!m_configurationsList.ContainsKey(configurationId))
             {
-                myConfiguration = new ExcelReportConfiguration(configurationId, configuationName);
+                myConfiguration = new ExcelReportConfiguration(configurationId, configurationName);
                 m_configurationsList.Add(configurationId, myConfiguration);
             }
             else
@@ -346,13 +340,10 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
 
 
             // Eigentlicher Schreibvorgang der einzelnen Zeilen
-            string keyvalue;
-            ExcelReportKey key;
             Object cv;
             foreach (string mykey in m_KeyList.Keys)
             {
-                keyvalue = mykey;
-                key = m_KeyList[keyvalue];
+                ExcelReportKey key = m_KeyList[mykey];
                 if (key.ValueObject != null)
                 {
                     myExcelWriter.WriteIntoSheet(key.ExcelStructure.Sheet, key.ValueObject, key.ExcelStructure.CellReference, key.ExcelStructure.Cell, key.ExcelStructure.Row, key.ExcelStructure.Column, key.ExcelStructure.Merged);
@@ -402,10 +393,8 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                 // normale Attribute
                 foreach (string myKey in erRow.TableKeys.Keys)
                 {
-                    keyvalue = myKey;
-
-                    if (erRow.TableKeys[keyvalue].ObjectValue != null)
-                        myExcelWriter.WriteIntoSheet(erRow.TableKeys[keyvalue].TableKey.Efs.Sheet, erRow.TableKeys[keyvalue].ObjectValue, erRow.TableKeys[keyvalue].GetReference(), erRow.TableKeys[keyvalue].TableKey.Efs.Cell, erRow.TableKeys[keyvalue].TableKey.Efs.Row, erRow.TableKeys[keyvalue].TableKey.Efs.Column, erRow.TableKeys[keyvalue].TableKey.Efs.Merged);
+                    if (erRow.TableKeys[myKey].ObjectValue != null)
+                        myExcelWriter.WriteIntoSheet(erRow.TableKeys[myKey].TableKey.Efs.Sheet, erRow.TableKeys[myKey].ObjectValue, erRow.TableKeys[myKey].GetReference(), erRow.TableKeys[myKey].TableKey.Efs.Cell, erRow.TableKeys[myKey].TableKey.Efs.Row, erRow.TableKeys[myKey].TableKey.Efs.Column, erRow.TableKeys[myKey].TableKey.Efs.Merged);
                 }
 
                 // Spezielle Attribute

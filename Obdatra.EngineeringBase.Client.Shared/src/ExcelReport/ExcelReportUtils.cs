@@ -31,7 +31,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
             {
                 uint modulo = (dividend - 1) % 26;
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
-                dividend = (uint)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
             return columnName;
         }

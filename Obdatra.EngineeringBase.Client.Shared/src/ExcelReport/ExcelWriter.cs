@@ -41,7 +41,6 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                     if (!(Value is int))
                     {
                         cellValue.Text = fValue.ToString("0.0000").Replace(',', '.');
-                        cellValue.Text = cellValue.Text.Replace(',', '.');
                     }
                     else
                         cellValue.Text = Value.ToString();
@@ -81,7 +80,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                         m_Cell.StyleIndex.Value = TemplateCell.StyleIndex.Value;
                 }
             }
-            internal void AppendToYou(ExcelRow Row)
+            internal void AppendTo(ExcelRow Row)
             {
                 Row.m_Row.AppendChild<OpenXmlElement>(this.m_Cell.CloneNode(true));
             }
@@ -89,11 +88,11 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
         internal class ExcelColumn
         {
             private Column m_Column;
-            internal ExcelColumn(Column TemplateColumn, uint RowIndex)
+            internal ExcelColumn(Column TemplateColumn, uint ColumnIndex)
             {
                 m_Column = new Column();
-                m_Column.Min = new UInt32Value(RowIndex);
-                m_Column.Max = new UInt32Value(RowIndex + (TemplateColumn.Max.Value - TemplateColumn.Min.Value));
+                m_Column.Min = new UInt32Value(ColumnIndex);
+                m_Column.Max = new UInt32Value(ColumnIndex + (TemplateColumn.Max.Value - TemplateColumn.Min.Value));
 
                 if (TemplateColumn.CustomWidth != null)
                     m_Column.CustomWidth = new BooleanValue(TemplateColumn.CustomWidth.Value);
@@ -102,7 +101,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                 if (TemplateColumn.Style != null)
                     m_Column.Style = new UInt32Value(TemplateColumn.Style.Value);
             }
-            internal void AppendToYou(ExcelWorksheet Worksheet)
+            internal void AppendTo(ExcelWorksheet Worksheet)
             {
                 if (Worksheet.m_Worksheet != null)
                 {
@@ -163,24 +162,24 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
             }
             internal void AddCell(string reference, object Value, Cell Template)
             {
-                uint RowIndex = ExcelReportUtils.ColumnNameToNumber(reference);
-                if (!m_Cells.ContainsKey(RowIndex))
+                uint ColumnIndex = ExcelReportUtils.ColumnNameToNumber(reference);
+                if (!m_Cells.ContainsKey(ColumnIndex))
                 {
                     ExcelCell cell = new ExcelCell(Value, reference, Template);
-                    m_Cells.Add(RowIndex, cell);
+                    m_Cells.Add(ColumnIndex, cell);
                 }
                 else
                 {
-                    ExcelCell cell = m_Cells[RowIndex];
+                    ExcelCell cell = m_Cells[ColumnIndex];
                     cell.SetStyle(Template);
                     cell.SetValue(Value);
                 }
             }
-            internal void AppendToYou(ExcelWorksheet Worksheet)
+            internal void AppendTo(ExcelWorksheet Worksheet)
             {
                 foreach (ExcelCell cell in m_Cells.Values)
                 {
-                    cell.AppendToYou(this);
+                    cell.AppendTo(this);
                 }
 
                 Worksheet.m_SheetData.AppendChild(m_Row);
@@ -252,12 +251,12 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
 
                 foreach (ExcelRow row in this.m_Rows.Values)
                 {
-                    row.AppendToYou(this);
+                    row.AppendTo(this);
                 }
 
                 foreach (ExcelColumn column in this.m_Columns.Values)
                 {
-                    column.AppendToYou(this);
+                    column.AppendTo(this);
                 }
             }
             internal void WriteCell(object Value, string Reference, Cell TemplateCell, Row TemplateRow, Column TemplateColumn, string merged)
@@ -346,8 +345,8 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                     {
                         this.m_Worksheet.AddChild(rowBreaks);
                     }
-                    rowBreaks.Count = (uint)0;
-                    rowBreaks.ManualBreakCount = (uint)0;
+                    rowBreaks.Count = 0;
+                    rowBreaks.ManualBreakCount = 0;
                 }
                 else
                 {
@@ -360,7 +359,7 @@ namespace Obdatra.EngineeringBase.Client.Shared.ExcelReport
                 b.Max = 16383;
                 rowBreaks.AppendChild(b);
 
-                rowBreaks.Count = rowBreaks.Count + (uint)1;
+                rowBreaks.Count = rowBreaks.Count + 1;
                 rowBreaks.ManualBreakCount = rowBreaks.ManualBreakCount + 1;
 
             }
