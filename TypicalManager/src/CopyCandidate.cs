@@ -49,10 +49,7 @@ namespace Typical_Manager
         {
             public int Compare(AssocObject x, AssocObject y)
             {
-                AssocObject assoc_x = (AssocObject)x;
-                AssocObject assoc_y = (AssocObject)y;
-
-                return string.Compare(assoc_x.SortString, assoc_y.SortString);
+                return string.Compare(x.SortString, y.SortString);
             }
         }
 
@@ -815,7 +812,7 @@ namespace Typical_Manager
                     }
                 }
 
-                if (oTargLocation1 == null && Globals.optionData.SpecialLocaction1)
+                if (oTargLocation1 == null && Globals.optionData.SpecialLocation1)
                 {
                     List<string> tmpNames = new List<string>();
 
@@ -1815,7 +1812,7 @@ namespace Typical_Manager
                     oTest.Delete();
             }
 
-            if(Globals.optionData.SpecialLocaction1)
+            if(Globals.optionData.SpecialLocation1)
             {
                 if(oSpecialTargLocation1 != null)
                 {
@@ -2836,14 +2833,12 @@ namespace Typical_Manager
                         associatedSheets.Add(assocObj.RelatedObject);
                 }
 
-                List<ObjTypeCount> map2 = new List<ObjTypeCount>();
+                List<ObjTypeCount> map = new List<ObjTypeCount>();
 
                 if (Globals.bSmoothMerging)
                 {
-                    foreach (AssociationItem assocObj in o.SourceAssociations.OrderBy(e => e.RelatedObject.FullName))
+                    foreach (AssociationItem sassc in o.SourceAssociations.OrderBy(e => e.RelatedObject.FullName))
                     {
-                        AssociationItem sassc = assocObj;
-
                         int cache = o.Timestamp;
                         o.Refresh();
 
@@ -2854,9 +2849,9 @@ namespace Typical_Manager
                                 bool bFound = false;
                                 ObjTypeCount memberCount;
 
-                                foreach (ObjTypeCount item in map2)
+                                foreach (ObjTypeCount item in map)
                                 {
-                                    memberCount = item as ObjTypeCount;
+                                    memberCount = item;
 
                                     if (memberCount.Kind == sassc.RelatedObject.Kind && memberCount.Type == sassc.RelatedObject.TypeId)
                                     {
@@ -2871,7 +2866,7 @@ namespace Typical_Manager
                                     memberCount = new ObjTypeCount();
                                     memberCount.Init(sassc.RelatedObject.Kind, sassc.RelatedObject.TypeId);
 
-                                    map2.Add(memberCount);
+                                    map.Add(memberCount);
                                 }
                             }
 
@@ -2882,10 +2877,8 @@ namespace Typical_Manager
                 List<RoleObj> adels = new List<RoleObj>();
                 List<RoleObj> aadds = new List<RoleObj>();
 
-                foreach (AssociationItem assocObj in o.SourceAssociations.OrderBy(e => e.RelatedObject.FullName))
+                foreach (AssociationItem sassc in o.SourceAssociations.OrderBy(e => e.RelatedObject.FullName))
                 {
-                    AssociationItem sassc = assocObj;
-
                     if (sassc.RelatedObject != null)
                     {
                         if (sassc.RelatedObject.Kind != ObjectKind.Sheet)
@@ -2902,11 +2895,11 @@ namespace Typical_Manager
                                 if(Globals.bMergeByObjectName)
                                     mergeCands = GetMergeCandsParent(parentItem.Item, oTarget, parentStruct);
 
-                                MergeParent(parentStruct, parentcnt, map2, oTarget, adels, aodels, aadds, ref mergeCands);
+                                MergeParent(parentStruct, parentcnt, map, oTarget, adels, aodels, aadds, ref mergeCands);
                             }
 
                             mergeCands = GetMergeCands(sassc.RelatedObject, oTarget, parentStruct);
-                            MergeObject(sassc.RelatedObject, sassc.Role, map2, oTarget, adels, aodels, aadds, ref mergeCands, parentStruct, -1);
+                            MergeObject(sassc.RelatedObject, sassc.Role, map, oTarget, adels, aodels, aadds, ref mergeCands, parentStruct, -1);
                         }
                     }
 
@@ -2944,7 +2937,7 @@ namespace Typical_Manager
                         Globals.AddSourceAssociation(oTarget, aadds.ElementAt(cnt).Role, aadds.ElementAt(cnt).Item);
                 }
 
-                map2 = null;
+                map = null;
                 adels = null;
                 aadds = null;
             }
@@ -3543,44 +3536,44 @@ namespace Typical_Manager
 
                 oci.AddRange(o.Children);
 
-                foreach (ObjectItem o9 in oci)
+                foreach (ObjectItem child in oci)
                 {
                     ObjectItem other = null;
                     bMrg = true;
 
-                    if (o9.Kind == ObjectKind.Cable)
+                    if (child.Kind == ObjectKind.Cable)
                     {
                         if (ocAddsWire.Count > 0)
                         {
-                            bMrg = !MergeSubItem(o9, ocAddsWire, AttributeId.LDH_ConnectFrom, out other);
+                            bMrg = !MergeSubItem(child, ocAddsWire, AttributeId.LDH_ConnectFrom, out other);
                         }
 
                         if (bMrg)
                         {
-                            ObjectItem renew = o9.CopyTo(oMerge);
-                            MergeLocationAssoc(o9, renew);
-                            Globals.messages.NewMessage(false, "LOC_MsgCopied", o9, oMerge);
+                            ObjectItem renew = child.CopyTo(oMerge);
+                            MergeLocationAssoc(child, renew);
+                            Globals.messages.NewMessage(false, "LOC_MsgCopied", child, oMerge);
                         }
                         continue;
                     }
-                    else if (o9.Kind == ObjectKind.Instrument)
+                    else if (child.Kind == ObjectKind.Instrument)
                     {
                         if (ocAdds.Count > 0)
                         {
-                            bMrg = !MergeSubItem2(o9, ocAdds, AttributeId.LDH_SignalConditionerSource, AttributeId.LDH_MachineMark, out other);
+                            bMrg = !MergeSubItem2(child, ocAdds, AttributeId.LDH_SignalConditionerSource, AttributeId.LDH_MachineMark, out other);
                         }
 
                         if (bMrg)
                         {
-                            o9.MoveTo(oMerge);
-                            Globals.messages.NewMessage(false, "LOC_MsgCopied", o9, oMerge);
+                            child.MoveTo(oMerge);
+                            Globals.messages.NewMessage(false, "LOC_MsgCopied", child, oMerge);
                             continue;
                         }
                         else
                         {
-                            aodels.Add(o9);
+                            aodels.Add(child);
                             if(other != null)
-                                MergeChildren(o9, other);
+                                MergeChildren(child, other);
                         }
                         continue;
                     }
@@ -3593,34 +3586,33 @@ namespace Typical_Manager
                 List<ObjectItem> ocAdds = new List<ObjectItem>();
                 List<ObjectItem> ocAddsWire = new List<ObjectItem>();
 
-                ocAdds = oMerge.Children.Where(child => child.Kind == ObjectKind.Wire).ToList();
+                ocAddsWire = oMerge.Children.Where(child => child.Kind == ObjectKind.Wire).ToList();
 
-                ocAddsWire = oMerge.Children.Where(child => child.Kind == ObjectKind.Device).ToList();
+                ocAdds = oMerge.Children.Where(child => child.Kind == ObjectKind.Device).ToList();
 
                 if (o.Attributes.TryFindById(AttributeId.LDH_IsFolder, out attr))
                     attr.Value = false;
                 o.Store();
 
-                foreach (ObjectItem o9 in o.Children)
+                foreach (ObjectItem child in o.Children)
                 {
                     bMrg = true;
 
                     string strVendorTag = "";
                     string strCheckVendTag = "";
 
-                    if (o9.Attributes.TryFindById(AttributeId.LDH_MachineMark, out attr)) 
+                    if (child.Attributes.TryFindById(AttributeId.LDH_MachineMark, out attr)) 
                         if (!(null == attr.Value)) 
                             strVendorTag = attr.Value.ToString();
 
-                    if (o9.Kind == ObjectKind.Wire)    
+                    if (child.Kind == ObjectKind.Wire)    
                     {
-                        if (ocAdds.Count > 0)
+                        if (ocAddsWire.Count > 0)
                         {
                             if (strVendorTag.Length > 0)
                             {
-                                foreach (ObjectItem c in ocAdds)
+                                foreach (ObjectItem baseObj in ocAddsWire)
                                 {
-                                    ObjectItem baseObj = c;
 
                                     if (baseObj.Attributes.TryFindById(AttributeId.LDH_MachineMark, out attr))
                                         if (!(null == attr.Value))
@@ -3629,8 +3621,8 @@ namespace Typical_Manager
                                     if (strVendorTag == strCheckVendTag)
                                     {
                                         bMrg = false;
-                                        MergeAttributes(o9, baseObj, false);
-                                        MergeAssocs(o9, baseObj);
+                                        MergeAttributes(child, baseObj, false);
+                                        MergeAssocs(child, baseObj);
                                         Globals.messages.NewMessage(false, "LOC_MsgMerged", baseObj, null);
                                         break;
                                     }
@@ -3638,14 +3630,13 @@ namespace Typical_Manager
                             }
                             else
                             {
-                                foreach (ObjectItem c in ocAdds)
+                                foreach (ObjectItem baseObj in ocAddsWire)
                                 {
-                                    ObjectItem baseObj = c;
-                                    if (baseObj.Attributes.GetAttributeValue(AttributeId.Name) == o9.Attributes.GetAttributeValue(AttributeId.Name))
+                                    if (baseObj.Attributes.GetAttributeValue(AttributeId.Name) == child.Attributes.GetAttributeValue(AttributeId.Name))
                                     {
                                         bMrg = false;
-                                        MergeAttributes(o9, baseObj, false);
-                                        MergeAssocs(o9, baseObj);
+                                        MergeAttributes(child, baseObj, false);
+                                        MergeAssocs(child, baseObj);
                                         Globals.messages.NewMessage(false, "LOC_MsgMerged", baseObj, null);
                                         break;
                                     }
@@ -3653,26 +3644,25 @@ namespace Typical_Manager
                             }
                         }
                     }
-                    else if (o9.Kind == ObjectKind.Device)
+                    else if (child.Kind == ObjectKind.Device)
                     {
-                        if (ocAddsWire.Count > 0)
+                        if (ocAdds.Count > 0)
                         {
                             if (strVendorTag.Length > 0)
                             {
-                                foreach (ObjectItem c in ocAddsWire)
+                                foreach (ObjectItem baseObj in ocAdds)
                                 {
-                                    ObjectItem baseObj = c;
 
                                     if (baseObj.Attributes.TryFindById(AttributeId.LDH_MachineMark, out attr))
                                         if (!(null == attr.Value))
                                             strCheckVendTag = attr.Value.ToString();
 
-                                    if (strVendorTag == strCheckVendTag && baseObj.TypeId == o9.TypeId)
+                                    if (strVendorTag == strCheckVendTag && baseObj.TypeId == child.TypeId)
                                     {
                                         bMrg = false;
-                                        MergeAttributes(o9, baseObj, false);
-                                        MergeAssocs(o9, baseObj);
-                                        MergeWires(o9, baseObj);
+                                        MergeAttributes(child, baseObj, false);
+                                        MergeAssocs(child, baseObj);
+                                        MergeWires(child, baseObj);
                                         Globals.messages.NewMessage(false, "LOC_MsgMerged", baseObj, null);
                                         break;
                                     }
@@ -3680,15 +3670,14 @@ namespace Typical_Manager
                             }
                             else
                             {
-                                foreach (ObjectItem c in ocAddsWire)
+                                foreach (ObjectItem baseObj in ocAdds)
                                 {
-                                    ObjectItem baseObj = c;
-                                    if (baseObj.Attributes.GetAttributeValue(AttributeId.Name) == o9.Attributes.GetAttributeValue(AttributeId.Name) && baseObj.TypeId == o9.TypeId)
+                                    if (baseObj.Attributes.GetAttributeValue(AttributeId.Name) == child.Attributes.GetAttributeValue(AttributeId.Name) && baseObj.TypeId == child.TypeId)
                                     {
                                         bMrg = false;
-                                        MergeAttributes(o9, baseObj, false);
-                                        MergeAssocs(o9, baseObj);
-                                        MergeWires(o9, baseObj);
+                                        MergeAttributes(child, baseObj, false);
+                                        MergeAssocs(child, baseObj);
+                                        MergeWires(child, baseObj);
                                         Globals.messages.NewMessage(false, "LOC_MsgMerged", baseObj, null);
                                         break;
                                     }
@@ -3699,9 +3688,9 @@ namespace Typical_Manager
 
                     if (bMrg == true)
                     {
-                        o9.MoveTo(oMerge);
+                        child.MoveTo(oMerge);
 
-                        Globals.messages.NewMessage(false, "LOC_MsgCopied", o9, oMerge);
+                        Globals.messages.NewMessage(false, "LOC_MsgCopied", child, oMerge);
                     }
                 }
 
@@ -3723,32 +3712,31 @@ namespace Typical_Manager
                 o.Store();
             }
 
-            foreach (ObjectItem o9 in o.Children)
+            foreach (ObjectItem child in o.Children)
             {
                 bMrg = true;
 
-                if (o9.Kind == ObjectKind.Wire)
+                if (child.Kind == ObjectKind.Wire)
                 {
                     if (ocAdds.Count > 0)
                     {
                         string strVendorTag = "";
 
-                        if (o9.Attributes.TryFindById(AttributeId.LDH_MachineMark, out attr))
+                        if (child.Attributes.TryFindById(AttributeId.LDH_MachineMark, out attr))
                             if ((attr != null) && (attr.Value != null))
                                 strVendorTag = attr.Value.ToString();
 
                         if (strVendorTag.Length > 0)
                         {
-                            foreach (ObjectItem c in ocAdds)
+                            foreach (ObjectItem baseObj in ocAdds)
                             {
-                                ObjectItem baseObj = c;
                                 if (baseObj.Attributes.TryFindById(AttributeId.LDH_MachineMark, out attr))
                                 {
                                     if ((attr != null) && (attr.Value != null) && (attr.Value.ToString() == strVendorTag))
                                     {
                                         bMrg = false;
-                                        MergeAttributes(o9, baseObj, false);
-                                        MergeAssocs(o9, baseObj);
+                                        MergeAttributes(child, baseObj, false);
+                                        MergeAssocs(child, baseObj);
                                         Globals.messages.NewMessage(false, "LOC_MsgMerged", baseObj, null);
                                         break;
                                     }
@@ -3757,13 +3745,12 @@ namespace Typical_Manager
                         }
                         else
                         {
-                            if (o9.Attributes.TryFindById(AttributeId.Name, out attr))
+                            if (child.Attributes.TryFindById(AttributeId.Name, out attr))
                             {
                                 if ((attr != null) && (attr.Value != null))
                                 {
-                                    foreach (ObjectItem c in ocAdds)
+                                    foreach (ObjectItem baseObj in ocAdds)
                                     {
-                                        ObjectItem baseObj = c;
                                         if (baseObj.Attributes.TryFindById(AttributeId.Name, out attr2))
                                         {
                                             if ((attr2 != null) && (attr2.Value != null))
@@ -3771,8 +3758,8 @@ namespace Typical_Manager
                                                 if (attr2.Value.ToString() == attr.Value.ToString())
                                                 {
                                                     bMrg = false;
-                                                    MergeAttributes(o9, baseObj, false);
-                                                    MergeAssocs(o9, baseObj);
+                                                    MergeAttributes(child, baseObj, false);
+                                                    MergeAssocs(child, baseObj);
                                                     Globals.messages.NewMessage(false, "LOC_MsgMerged", baseObj, null);
                                                     break;
                                                 }
@@ -3787,11 +3774,11 @@ namespace Typical_Manager
 
                 if (bMrg == true)
                 {
-                    ObjectItem retVal = o9.CopyTo(om,true);
+                    ObjectItem retVal = child.CopyTo(om,true);
 
-                    MergeLocationAssoc(o9, retVal);
+                    MergeLocationAssoc(child, retVal);
 
-                    Globals.messages.NewMessage(false, "LOC_MsgCopied", o9, om);
+                    Globals.messages.NewMessage(false, "LOC_MsgCopied", child, om);
                 }
             }
         }
@@ -3863,11 +3850,10 @@ namespace Typical_Manager
             {
                 if (oldAttr != null && oldAttr.Value != null && oldAttr.Value.ToString().Length > 0)
                 {
-                    foreach (ObjectItem c in cands)
+                    foreach (ObjectItem baseObj in cands)
                     {
-                        ObjectItem baseObj = c;
 
-                        if (o.TypeId == c.TypeId)
+                        if (o.TypeId == baseObj.TypeId)
                         {
                             if (baseObj.Attributes.TryFindById(attrid, out newAttr))
                             {

@@ -315,7 +315,7 @@ namespace Typical_Manager
                     pos = name.IndexOf(strShortname);
 
                     // yep, it's found
-                    if (( strShortname.ToString().Length==0) || pos != -1)
+                    if (( strShortname.Length==0) || pos != -1)
                     {
                         if (child.FullName == name)
                         {
@@ -767,7 +767,7 @@ namespace Typical_Manager
         {
             foreach(TypicalManagerOptions.OptionData.FunctionType fType in optionData.FunctionTypes)
             {
-                if (fType.TypdID == typeID) return true;
+                if (fType.TypeID == typeID) return true;
             }
             return false;
         }
@@ -1376,8 +1376,6 @@ namespace Typical_Manager
 
             iCheckTime = relObj.Timestamp;
             relObj.Refresh();
-
-            int len = assocDataElement.Length;
           }
 
         // Set an association between the created function and the key data
@@ -1419,7 +1417,6 @@ namespace Typical_Manager
 
             iCheckTime =  relObj.Timestamp;
             relObj.Refresh();
-            int len = assocDataElement.Length;
         }
 
 
@@ -1461,8 +1458,6 @@ namespace Typical_Manager
 
             iCheckTime = relObj.Timestamp;
             relObj.Refresh();
-
-            int len = assocDataElement.Length;
         }
 
         // links variables/functions to data
@@ -1505,8 +1500,6 @@ namespace Typical_Manager
 
             iCheckTime = relObj.Timestamp;
             relObj.Refresh();
-
-            int len = assocDataElement.Length;
         }
 
         /// <summary>

@@ -100,7 +100,7 @@ namespace Typical_Manager
             Globals.DoAction(this);
 
             Obdatra.EngineeringBase.Client.Shared.DictionaryItem dicData = Globals.resDict["LOC_TypicalManager"] as Obdatra.EngineeringBase.Client.Shared.DictionaryItem;
-            undoScope.Close(UndoAction.Commit, (dicData as Obdatra.EngineeringBase.Client.Shared.DictionaryItem).Text);
+            undoScope.Close(UndoAction.Commit, dicData.Text);
             undoScope = Globals.myApp.CreateUndoScope();
 
             NoDataHasChanged();
@@ -112,7 +112,7 @@ namespace Typical_Manager
             WriteSettings();
 
             Obdatra.EngineeringBase.Client.Shared.DictionaryItem dicData = Globals.resDict["LOC_TypicalManager"] as Obdatra.EngineeringBase.Client.Shared.DictionaryItem;
-            undoScope.Close(UndoAction.Commit, (dicData as Obdatra.EngineeringBase.Client.Shared.DictionaryItem).Text);
+            undoScope.Close(UndoAction.Commit, dicData.Text);
             undoScope.Dispose();
             undoScope = null;
             DialogResult = true;
@@ -228,10 +228,10 @@ namespace Typical_Manager
                 else
                     if (appEx.ObdatraResult == -2147192555)
                     {
-                        MessageBox.Show(resultString = appEx.Message);
+                        MessageBox.Show(appEx.Message);
                     }
                     else
-                        MessageBox.Show(resultString = appEx.Message + " (" + appEx.ObdatraResult + ")");
+                        MessageBox.Show(appEx.Message + " (" + appEx.ObdatraResult + ")");
             } // catch
         } // locationButton_click
 
@@ -267,10 +267,10 @@ namespace Typical_Manager
                 else
                     if (appEx.ObdatraResult == -2147192555)
                     {
-                        MessageBox.Show(resultString = appEx.Message);
+                        MessageBox.Show(appEx.Message);
                     }
                     else
-                        MessageBox.Show(resultString = appEx.Message + " (" + appEx.ObdatraResult + ")");
+                        MessageBox.Show(appEx.Message + " (" + appEx.ObdatraResult + ")");
                 return;
             }
 
@@ -351,10 +351,10 @@ namespace Typical_Manager
                 else
                     if (appEx.ObdatraResult == -2147192555)
                     {
-                        MessageBox.Show(resultString = appEx.Message);
+                        MessageBox.Show(appEx.Message);
                     }
                     else
-                        MessageBox.Show(resultString = appEx.Message + " (" + appEx.ObdatraResult + ")");
+                        MessageBox.Show(appEx.Message + " (" + appEx.ObdatraResult + ")");
             } // catch
         }
 

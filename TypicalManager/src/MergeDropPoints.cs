@@ -25,7 +25,7 @@ namespace Typical_Manager
         private const int ErrCancelCommand = -2147193416;
         private const int ErrAbortCommand = -2147193415;
 
-        private ObjectItem m_typicalFuntion;
+        private ObjectItem m_typicalFunction;
         
         private Dictionary<string, Sheet> m_sheetList;
         private List<Sheet> m_sheetToClose = new List<Sheet>();
@@ -39,7 +39,7 @@ namespace Typical_Manager
 
         public MergeDropPoints(ObjectItem typicalFunction)
         {
-            m_typicalFuntion = typicalFunction;
+            m_typicalFunction = typicalFunction;
         }
 
         
@@ -127,7 +127,7 @@ namespace Typical_Manager
                     ex.ObdatraResult == ErrAbortCommand)
                 {
                     DictionaryItem msg = (DictionaryItem)Globals.resDict["LOC_MergeSheetFailed"];
-                    string details = string.Format(msg.Text, m_typicalFuntion.Name, sheetName);
+                    string details = string.Format(msg.Text, m_typicalFunction.Name, sheetName);
                     throw new TMErrorException(details);
                 }
 
@@ -160,8 +160,8 @@ namespace Typical_Manager
         private void LoadAssociatedSheets()
         {
             ObjectItemCollection coll = Globals.myApp.CreateObjectItemCollection();
-            coll.Add(m_typicalFuntion);
-            coll.AddRange(m_typicalFuntion.FindObjects(ObjectKind.Function, SearchBehavior.WholeSubtreeOnly));
+            coll.Add(m_typicalFunction);
+            coll.AddRange(m_typicalFunction.FindObjects(ObjectKind.Function, SearchBehavior.WholeSubtreeOnly));
 
             m_sheetList = new Dictionary<string, Sheet>();
 

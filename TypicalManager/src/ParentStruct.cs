@@ -11,7 +11,7 @@ namespace Typical_Manager
     {
         private List<ParentItem> m_ParentList;
         private ObjectItem m_associatedObject = null;
-        private ObjectItem m_targetOfAssociatedObject1 = null;
+        private ObjectItem m_targetOfAssociatedObject = null;
 
         
         public List<ParentItem> ParentList
@@ -29,8 +29,8 @@ namespace Typical_Manager
 
         public ObjectItem TargetOfAssociatedObject
         {
-            get { return m_targetOfAssociatedObject1; }
-            set { m_targetOfAssociatedObject1 = value; }
+            get { return m_targetOfAssociatedObject; }
+            set { m_targetOfAssociatedObject = value; }
         }
 
 

@@ -201,7 +201,7 @@ namespace Typical_Manager
 
             foreach (TypicalManagerOptions.OptionData.FunctionType functionType in Globals.optionData.FunctionTypes)
             {
-                if (functionType.TypdID == typeID && functionType.IsSelected == true)
+                if (functionType.TypeID == typeID && functionType.IsSelected == true)
                     return true;
             }
             return retValue;
@@ -221,8 +221,8 @@ namespace Typical_Manager
 
             if (oTypical != null)
             {
-                ObjectType typicalTypdID = oTypical.TypeId;
-                string typicalTypdName = oTypical.TypeName;
+                ObjectType typicalTypeID = oTypical.TypeId;
+                string typicalTypeName = oTypical.TypeName;
 
                 if (oTypical.Kind == ObjectKind.ModuleWithVariant)
                 {
@@ -231,8 +231,8 @@ namespace Typical_Manager
                     oTypicalImplement = Globals.GetTypicalFromVariant(oTypical);
                     if (oTypicalImplement != null)
                     {
-                        typicalTypdID = oTypicalImplement.TypeId;
-                        typicalTypdName = oTypicalImplement.TypeName;
+                        typicalTypeID = oTypicalImplement.TypeId;
+                        typicalTypeName = oTypicalImplement.TypeName;
                     }
 
                     oTypicalImplement = null;
@@ -240,7 +240,7 @@ namespace Typical_Manager
 
                 this.Typical = new TargetData.TypicalData(this, oTypical, bIsCopied, bIsValid, typicalValue);
 
-                if (typicalTypdID != TypeID && TypeID != ObjectType.TYPFolder)
+                if (typicalTypeID != TypeID && TypeID != ObjectType.TYPFolder)
                 {
                     dictItem = Globals.resDict["LOC_StateTypeMismatch"] as DictionaryItem;
                     conditionState = GlobalDefines.State.TypeMismatch;

@@ -13,7 +13,7 @@ namespace Typical_Manager.TypicalManagerOptions
 
         public class FunctionType
         {
-            public ObjectType TypdID { get; set; }
+            public ObjectType TypeID { get; set; }
             public bool IsSelected { get; set; }
         }
 
@@ -28,7 +28,7 @@ namespace Typical_Manager.TypicalManagerOptions
         public bool OnlyRootObjects { get; set; }
         public bool MergeParentStruct { get; set; }
         public bool IgnoreLocations { get; set; }
-        public bool SpecialLocaction1 { get; set; }
+        public bool SpecialLocation1 { get; set; }
         public bool SpecialIO { get; set; }
         public bool RenumberSheets { get; set; }
         public bool DrawingsInFolders { get; set; }
@@ -43,7 +43,7 @@ namespace Typical_Manager.TypicalManagerOptions
             foreach (ObjectType typeID in Enum.GetValues(typeof(ObjectType)))
             {
                 if (typeID == ObjectType.Undefined) continue;
-                FunctionTypes.Add(new FunctionType { TypdID = typeID, IsSelected = ReadFlag("FunctionType" + (int)typeID, true) });
+                FunctionTypes.Add(new FunctionType { TypeID = typeID, IsSelected = ReadFlag("FunctionType" + (int)typeID, true) });
             }
 
             MaxUnits = ReadNumber("MaxUnits", 10);
@@ -54,7 +54,7 @@ namespace Typical_Manager.TypicalManagerOptions
             OnlyRootObjects = ReadFlag("OnlyRootObjects", false);
             MergeParentStruct = ReadFlag("MergeParentStruct", false);
             IgnoreLocations = ReadFlag("IgnoreLocations", false);
-            SpecialLocaction1 = ReadFlag("SpecialLocaction1", false);
+            SpecialLocation1 = ReadFlag("SpecialLocaction1", false);
             SpecialIO = ReadFlag("SpecialIO", false);
             RenumberSheets = ReadFlag("RenumberSheets", false);
             DrawingsInFolders = ReadFlag("DrawingsInFolders", false);
@@ -68,7 +68,7 @@ namespace Typical_Manager.TypicalManagerOptions
         {
             foreach (FunctionType functionType in FunctionTypes)
             {
-                WriteFlag("FunctionType" + (int)functionType.TypdID, functionType.IsSelected);
+                WriteFlag("FunctionType" + (int)functionType.TypeID, functionType.IsSelected);
             }
             Globals.myApp.Settings.SaveSetting(Section, "MaxUnits", MaxUnits.ToString());
             Globals.myApp.Settings.SaveSetting(Section, "MaxLocations", MaxLocations.ToString());
@@ -78,7 +78,7 @@ namespace Typical_Manager.TypicalManagerOptions
             WriteFlag("OnlyRootObjects", OnlyRootObjects);
             WriteFlag("MergeParentStruct", MergeParentStruct);
             WriteFlag("IgnoreLocations", IgnoreLocations);
-            WriteFlag("SpecialLocaction1", SpecialLocaction1);
+            WriteFlag("SpecialLocaction1", SpecialLocation1);
             WriteFlag("SpecialIO", SpecialIO);
             WriteFlag("RenumberSheets", RenumberSheets);
             WriteFlag("DrawingsInFolders", DrawingsInFolders);

@@ -19,7 +19,7 @@ namespace Typical_Manager.TypicalManagerOptions
             OptionData options = Globals.optionData;
             foreach (OptionData.FunctionType functionType in options.FunctionTypes)
             {
-                functionTypesPanel.Children.Add(new CheckBox { Content = functionType.TypdID.ToString(), Tag = functionType, IsChecked = functionType.IsSelected });
+                functionTypesPanel.Children.Add(new CheckBox { Content = functionType.TypeID.ToString(), Tag = functionType, IsChecked = functionType.IsSelected });
             }
             maxUnitsBox.Text = options.MaxUnits.ToString();
             maxLocationsBox.Text = options.MaxLocations.ToString();
